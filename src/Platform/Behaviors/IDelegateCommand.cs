@@ -1,0 +1,9 @@
+using System.Windows.Input;
+
+namespace Platform.Behaviors
+{
+    public interface IDelegateCommand : ICommand
+    {
+        void RaiseCanExecuteChanged();
+    }
+}
