@@ -473,4 +473,31 @@ public static class StringExtensions
 		return source.Substring(0, length - trim.Length) + trim;
 	}
 
+	/// <summary>
+	/// Reads the digits of the string in the radix, returns null if empty, not a number or larger than the maximum
+	/// </summary>
+	static ulong? ToNumber(this string source, int radix, ulong maximum)
+	{
+		if (string.IsNullOrEmpty(source)) return null;
+		ulong value = 0;
+		foreach (var ch in source.ToUpperInvariant())
+		{
+			var digit = ch >= '0' && ch <= '9' ? ch - '0' : ch >= 'A' && ch <= 'Z' ? ch - 'A' + 10 : radix;
+			if (digit >= radix)
+				return null;
+			value = value * (ulong)radix + (ulong)digit;
+			if (value > maximum)
+				return null;
+		}
+		return value;
+	}
+
+	public static int? ToInt32(this string source, int radix) => (int?)source.ToNumber(radix, int.MaxValue);
+
+	public static int? ToInt32(this string source, int radix, int @default) => source.ToInt32(radix) ?? @default;
+
+	public static byte? ToByte(this string source, int radix) => (byte?)source.ToNumber(radix, byte.MaxValue);
+
+	public static ushort? ToUInt16(this string source, int radix) => (ushort?)source.ToNumber(radix, ushort.MaxValue);
+
 }

@@ -1,0 +1,8 @@
+namespace Platform.Net
+{
+	public enum NetListSeperationType
+	{
+		Prefixed,
+		Seperated
+	}
+}
