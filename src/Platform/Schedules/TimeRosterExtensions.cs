@@ -22,7 +22,7 @@ namespace Platform.Schedules
         public static bool IsActiveAt(this ITimeWeekRoster roster, DateTimeOffset? date = null)
         {
             var now = date ?? DateTimeOffset.Now;
-            var monday = now.Subtract(TimeSpan.FromMinutes((int)now.DayOfWeek * MinutesPerDay));
+            var monday = now - now.TimeOfDay - TimeSpan.FromMinutes((int)now.DayOfWeek * MinutesPerDay);
             var minutes = now - monday;
             if (roster.StartDate.HasValue)
                 if (roster.StartDate.Value > now)
@@ -41,7 +41,7 @@ namespace Platform.Schedules
 
         static bool IsActiveWithinWeekSchedule(this ITimeWeekRoster roster, DateTimeOffset date)
         {
-            var monday = date.Subtract(TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay));
+            var monday = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
             var minutes = date - monday;
             if (roster.StartMinute.HasValue)
                 if (roster.StartMinute.Value > minutes)
@@ -302,7 +302,7 @@ namespace Platform.Schedules
                     if (result[j].UntilMinute > result[i].UntilMinute)
                         result[i].UntilMinute = result[j].UntilMinute;
                     result.RemoveAt(j);
-                    j--;
+                    j = i;
                 }
                 yield return roster;
             }
@@ -324,7 +324,7 @@ namespace Platform.Schedules
                     if (result[j].UntilDate > result[i].UntilDate)
                         result[i].UntilDate = result[j].UntilDate;
                     result.RemoveAt(j);
-                    j--;
+                    j = i;
                 }
                 yield return roster;
             }
@@ -356,8 +356,8 @@ namespace Platform.Schedules
         public static IEnumerable<ITimePeriod> CreateSchedules(this IEnumerable<ITimeWeekRoster> rosters, DateTimeOffset start, TimeSpan duration)
         {
             var until = start + duration;
-            var weekstart = start.Date.Subtract(TimeSpan.FromMinutes((int)start.Date.DayOfWeek * MinutesPerDay));
-            var weekuntil = until.Date.Add(TimeSpan.FromMinutes((int)start.Date.DayOfWeek * MinutesPerDay));
+            var weekstart = start - start.TimeOfDay - TimeSpan.FromMinutes((int)start.DayOfWeek * MinutesPerDay);
+            var weekuntil = until - until.TimeOfDay + TimeSpan.FromMinutes((7 - (int)until.DayOfWeek) * MinutesPerDay);
             foreach (var roster in rosters)
             {
                 if (roster.StartDate >= until) continue;
@@ -365,11 +365,15 @@ namespace Platform.Schedules
                 var startminute = roster.StartMinute ?? TimeSpan.Zero;
                 var untilminute = roster.UntilMinute ?? TimeSpan.FromDays(7);
                 for (var offset = weekstart; offset < weekuntil; offset += TimeSpan.FromMinutes(TimeRosterExtensions.MinutesPerWeek))
-                    yield return new TimePeriod
+                {
+                    var period = new TimePeriod
                     {
                         StartDate = Max((DateTimeOffset)(offset + startminute), roster.StartDate, start).Value,
                         UntilDate = Min((DateTimeOffset)(offset + untilminute), roster.UntilDate, until).Value,
                     };
+                    if (period.StartDate < period.UntilDate)
+                        yield return period;
+                }
             }
         }
     }
