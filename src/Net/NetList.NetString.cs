@@ -96,6 +96,11 @@ namespace Platform.Net
 				writer.Write(Seperator);
 		}
 
+		protected override void OnDecode(NetStringReader reader)
+		{
+			Decode(reader.ReadAll());
+		}
+
 		protected internal void Decode(NetStringReader reader)
 		{
 			_List.Clear();

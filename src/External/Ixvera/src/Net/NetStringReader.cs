@@ -193,22 +193,10 @@ namespace Platform.Net
 
 		public bool StartsWithToken()
 		{
-			for (int n = _Index; n < _Source.Length; n++)
-			{
-				if (
-					char.IsLetterOrDigit(_Source[n])
-					||
-					TOKEN.Contains(_Source[n])
-				)
-				{
-					if (char.IsWhiteSpace(_Source[n])) return true;
-				}
-				else
-				{
-					return false;
-				}
-			}
-			return true;
+			return
+				!EndOfString
+				&&
+				(char.IsLetterOrDigit(_Source[_Index]) || TOKEN.Contains(_Source[_Index]));
 		}
 
 		public string ReadToken()
@@ -491,6 +479,7 @@ namespace Platform.Net
 			new TimeZone("TVT", 12),
 			new TimeZone("U", -8),
 			new TimeZone("ULAT", 8),
+			new TimeZone("UT", 0),
 			new TimeZone("UTC", 0),
 			new TimeZone("UYST", -2),
 			new TimeZone("UYT", -3),
@@ -652,11 +641,12 @@ namespace Platform.Net
 		{
 			int n = _Index;
 
-			int ret = StartsWith(TimeZones.Select(z => z.Name).ToArray());
+			var named = TimeZones.Where(z => StartsWith(z.Name) == 0).OrderByDescending(z => z.Name.Length).FirstOrDefault();
 
-			if (ret != -1)
+			if (named != null)
 			{
-				return TimeSpan.FromHours(TimeZones[ret].Offset);
+				_Index += named.Name.Length;
+				return TimeSpan.FromHours(named.Offset);
 			}
 
 			// +1300
@@ -679,7 +669,7 @@ namespace Platform.Net
 							{
 								if (sign == "-")
 								{
-									return new TimeSpan(-k, t, 0);
+									return new TimeSpan(-k, -t, 0);
 								}
 								else
 								{
@@ -730,7 +720,7 @@ namespace Platform.Net
 
 					if (zone != null)
 					{
-						date += zone.Value;
+						date -= zone.Value;
 					}
 
 					return date.Value.ToLocalTime();
@@ -753,7 +743,7 @@ namespace Platform.Net
 			ReadPattern(true, ShortDayNames);
 			Read(", ");
 
-			var date = ReadDate1();
+			var date = ReadDate2();
 
 			if (date != null)
 			{
@@ -772,7 +762,7 @@ namespace Platform.Net
 
 					if (zone != null)
 					{
-						date += zone.Value;
+						date -= zone.Value;
 					}
 
 					return date.Value.ToLocalTime();
@@ -808,7 +798,7 @@ namespace Platform.Net
 
 						if (zone != null)
 						{
-							date += zone.Value;
+							date -= zone.Value;
 
 							return date.Value.ToLocalTime();
 						}
@@ -838,7 +828,7 @@ namespace Platform.Net
 			{
 				var time = ReadTime();
 
-				if (time != null && Read(1) == " ")
+				if (time != null)
 				{
 					date += time;
 
@@ -851,7 +841,7 @@ namespace Platform.Net
 
 					if (zone != null)
 					{
-						date += zone.Value;
+						date -= zone.Value;
 					}
 
 					return date.Value.ToLocalTime();

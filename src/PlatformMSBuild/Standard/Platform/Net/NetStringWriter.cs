@@ -44,7 +44,7 @@ namespace Platform.Net
 		//--------------------------------------------------------------------------
 		public string WriteDateTimeHttp(DateTime value)
 		{
-			return value.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss GMT",CultureInfo.InvariantCulture);
+			return value.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss 'GMT'",CultureInfo.InvariantCulture);
 		}
 		//--------------------------------------------------------------------------
 		public string WriteDateTimeRfc822(DateTime value)
