@@ -103,11 +103,10 @@ namespace Platform.Extensions
 			// Case compare
 			if (caseInsensitive)
 			{
-				original = original.ToUpper();
 				for (var i = 0; i < length; ++i)
 				{
 					if (source.Skip(1)
-						.Any(s => char.ToUpper(s[i]) != original[i]))
+						.Any(s => char.ToUpper(s[i]) != char.ToUpper(original[i])))
 					{
 						return original.Substring(0, i);
 					}

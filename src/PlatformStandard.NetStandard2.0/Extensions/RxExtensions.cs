@@ -27,7 +27,7 @@ public static class RxExtensions
 			// cancell all of the remaining tasks
 			cancelation.Cancel();
 			var ts = remainingTasks.ToArray();
-			Task.WaitAll( ts );
+			await Task.WhenAll( ts );
 		}
 		catch (TaskCanceledException)
 		{

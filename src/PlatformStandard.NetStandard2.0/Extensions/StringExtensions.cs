@@ -272,7 +272,9 @@ public static class StringExtensions
 			switch (pattern[p])
 			{
 				case '*':
-					if ((p + 1 < pattern.Length && source[s] == pattern[p + 1]) || s == source.Length - 1)
+					if (p + 1 < pattern.Length && source[s] == pattern[p + 1])
+						p += 2;
+					else if (s == source.Length - 1)
 						p++;
 					break;
 				case '?':

@@ -79,7 +79,7 @@ public static class XmlConvert
 
 	public static TModel ReadObject<TModel>(this XmlReader reader, CancellationToken cancellationToken = default(CancellationToken)) where TModel : class, new()
 	{
-		if(reader.NodeType != XmlNodeType.Element)
+		if(reader.MoveToContent() != XmlNodeType.Element)
 			return null;
 
 		// Read the node into an element
