@@ -67,7 +67,7 @@ namespace Platform.Extensions
                 }
                 else if (second != null)
                 {
-                    first = first.Compose(second, Expression.And);
+                    first = first.Compose(second, Expression.AndAlso);
                 }
             }
 
@@ -86,7 +86,7 @@ namespace Platform.Extensions
                 }
                 else if (second != null)
                 {
-                    first = first.Compose(second, Expression.Or);
+                    first = first.Compose(second, Expression.OrElse);
                 }
             }
 

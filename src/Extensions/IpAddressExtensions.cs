@@ -65,7 +65,7 @@ namespace Platform.Extensions
                 else
                 {
                     var x = tokens[i].ToUInt16(16);
-                    if (x == null)
+                    if (x == null || j >= l)
                     {
                         return null;
                     }
@@ -77,7 +77,8 @@ namespace Platform.Extensions
                 i++;
             }
 
-            return b;
+            // Check all groups given
+            return j == l ? b : null;
         }
 
         public static IPAddress ToIPAddress(this string source)
@@ -90,7 +91,7 @@ namespace Platform.Extensions
             // Check if no address
             if (source == null || source.Length == 0)
             {
-                return null;
+                return address;
             }
 
             // Check if possibly ipv6

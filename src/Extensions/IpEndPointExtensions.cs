@@ -39,7 +39,7 @@ namespace Platform.Extensions
                 port = tokens[1].Trim().ToInt32(10);
             }
 
-            if (port == null)
+            if (port == null || port > IPEndPoint.MaxPort)
             {
                 return endpoint;
             }

@@ -45,7 +45,7 @@ namespace Platform.Extensions
                 foreach (var unicast in nic.GetIPProperties()
                     .UnicastAddresses)
                 {
-                    if ((unicast.Address.AddressFamily == AddressFamily.InterNetwork) && unicast.Address.Equals(address))
+                    if ((unicast.Address.AddressFamily == address.AddressFamily) && unicast.Address.Equals(address))
                     {
                         return nic.GetPhysicalAddress();
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Xml;
 using Platform.Extensions;
 using Xunit;
@@ -73,6 +74,11 @@ public class ExtensionsTests
 		Assert.Equal(new[] { 2, 4, 6 }, items.Where(DynamicLinqFilter.True<int>().And(even).Compile()));
 		Assert.Equal(new int[0], items.Where(DynamicLinqFilter.False<int>().And(even).Compile()));
 		Assert.Equal(new[] { 4, 5, 6 }, items.Where(DynamicLinqFilter.False<int>().Or(big).Compile()));
+
+		// the right side is evaluated only where the left side leaves the result open
+		Expression<Func<string, bool>> isNull = s => s == null;
+		Assert.Equal(new[] { "ab" }, new[] { "ab", null }.Where(DynamicLinqFilter.True<string>().And(s => s != null, s => s.Length > 1).Compile()));
+		Assert.Equal(new[] { "ab", null }, new[] { "ab", null, "c" }.Where(isNull.Or(s => s.Length > 1).Compile()));
 	}
 
 	[Fact]

@@ -44,6 +44,9 @@ public class NetTests
 		Assert.Equal(Expected, new NetStringReader("Sun, 06 Nov 1994 08:49:37 GMT").ReadDateTimeHttp()?.ToUniversalTime());
 		Assert.Equal(Expected, new NetStringReader("Sunday, 06-Nov-94 08:49:37 GMT").ReadDateTimeHttp()?.ToUniversalTime());
 		Assert.Equal(Expected, new NetStringReader("Sun Nov  6 08:49:37 1994").ReadDateTimeHttp()?.ToUniversalTime());
+		Assert.Null(new NetStringReader("Sun, 31 Nov 1994 08:49:37 GMT").ReadDateTimeHttp());
+		Assert.Null(new NetStringReader("Sun Nov 31 08:49:37 1994").ReadDateTimeHttp());
+		Assert.Null(new NetStringReader("Sun Nov  0 08:49:37 1994").ReadDateTimeHttp());
 	}
 
 	[Fact]
@@ -69,6 +72,9 @@ public class NetTests
 		writer.Write(' ');
 		writer.WriteTokenOrQuotedString("a b");
 		Assert.Equal("abc \"a b\"", writer.ToString());
+		writer = new NetStringWriter();
+		writer.WriteTokenOrQuotedString("a \"b\" \\c");
+		Assert.Equal("a \"b\" \\c", new NetStringReader(writer.ToString()).ReadTokenOrQuotedString());
 
 		Assert.EndsWith(" GMT", writer.WriteDateTimeHttp(Expected));
 		Assert.Equal(Expected, new NetStringReader(writer.WriteDateTimeHttp(Expected)).ReadDateTimeHttp()?.ToUniversalTime());

@@ -19,6 +19,7 @@ public class NetworkTests
 		Assert.Equal(IPAddress.Parse("::ffff:1.2.3.4"), "::ffff:1.2.3.4".ToIPAddress());
 		Assert.Equal(IPAddress.None, "1.2.3.256".ToIPAddress(IPAddress.None));
 		Assert.Equal(IPAddress.None, "fe80::x".ToIPAddress(IPAddress.None));
+		Assert.Equal(IPAddress.None, "1:2:3:4:5:6:7:8:9".ToIPAddress(IPAddress.None));
 
 		Assert.Equal(new IPEndPoint(IPAddress.Parse("1.2.3.4"), 80), "1.2.3.4:80".ToIPEndPoint());
 		Assert.Equal(new IPEndPoint(IPAddress.Parse("1.2.3.4"), 21), "1.2.3.4".ToIPEndPoint(new IPEndPoint(IPAddress.Any, 21)));

@@ -111,9 +111,11 @@ public class PlatformTests
 		typed.CanExecuteChanged += (s, e) => raised++;
 		Assert.True(typed.CanExecute(1));
 		Assert.False(typed.CanExecute(0));
+		Assert.False(typed.CanExecute(null));
 		typed.Execute(7);
+		typed.Execute(null);
 		((IDelegateCommand)typed).RaiseCanExecuteChanged();
-		Assert.Equal(new[] { 7 }, values);
+		Assert.Equal(new[] { 7, 0 }, values);
 		Assert.Equal(2, raised);
 	}
 

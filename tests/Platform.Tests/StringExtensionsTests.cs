@@ -30,6 +30,8 @@ public class StringExtensionsTests
 	{
 		Assert.Equal("a+b%2Fc%25", "a b/c%".UriEncode("abc", true));
 		Assert.Equal("a b/c%", "a+b%2Fc%25".UriDecode(true));
+		Assert.Equal("%C3%A9%E2%82%AC", "é€".UriEncode("", false));
+		Assert.Equal("é€ a", "%C3%A9%E2%82%AC+a".UriDecode(true));
 		Assert.Equal("a+b", "a+b".UriDecode(false));
 		Assert.Throws<Exception>(() => "a%2".UriDecode(false));
 		Assert.Throws<Exception>(() => "a%zz".UriDecode(false));
@@ -37,11 +39,12 @@ public class StringExtensionsTests
 	}
 
 	[Fact]
-	public void PatternMatchStepsPastTheStarAndTheCharacterItMatched()
+	public void PatternMatchBacksUpToTheStarWhenTheRestDoesNotMatch()
 	{
 		Assert.True("file.txt".PatternMatch("*.txt", false));
 		Assert.True("abc".PatternMatch("a*c", false));
 		Assert.True("abc".PatternMatch("a*", false));
+		Assert.True("cc".PatternMatch("*c", false));
 		Assert.True("abc".PatternMatch("a?c", false));
 		Assert.True("FILE.TXT".PatternMatch("*.txt", true));
 		Assert.False("FILE.TXT".PatternMatch("*.txt", false));

@@ -28,12 +28,12 @@ namespace Platform.Behaviors
             if (_CanExecuteMethod == null)
                 return true;
 
-            return this._CanExecuteMethod((T)parameter);
+            return this._CanExecuteMethod((T)(parameter ?? default(T)));
         }
 
         void ICommand.Execute(object parameter)
         {
-            this._ExecuteMethod?.Invoke((T)parameter);
+            this._ExecuteMethod?.Invoke((T)(parameter ?? default(T)));
         }
 
         private EventHandler _CanExecuteChangedHandlers;

@@ -37,9 +37,9 @@ public static class PhysicalAddressExtensions
 	{
 		if (address == null) return null;
 		if (string.IsNullOrEmpty(format)) return address.ToString();
-		if (provider is not null)
+		if (provider?.GetFormat(typeof(ICustomFormatter)) is ICustomFormatter formatter)
 			// Use the Custom Formatter provider if provided
-			return (provider.GetFormat(typeof(ICustomFormatter)) as ICustomFormatter).Format(format, address, null);
+			return formatter.Format(format, address, null);
 		if (format.ToUpper().StartsWith("X")) {
 			// If starting with x or X then use none standard formatting
 

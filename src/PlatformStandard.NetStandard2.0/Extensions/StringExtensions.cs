@@ -12,8 +12,14 @@ public static class StringExtensions
 	{
 		if (source == null) return null;
 		var sb = new StringBuilder();
+		var bytes = new List<byte>();
 		for (var i = 0; i < source.Length; i++)
 		{
+			if (source[i] != '%' && bytes.Count > 0)
+			{
+				sb.Append(Encoding.UTF8.GetString(bytes.ToArray()));
+				bytes.Clear();
+			}
 			if (isformencoded && source[i] == '+')
 				sb.Append(' ');
 			else if (source[i] != '%')
@@ -28,11 +34,12 @@ public static class StringExtensions
 				if (number == -1)
 					throw new Exception("Invalid Uri Format");
 
-				sb.Append((char)number.Value);
+				bytes.Add((byte)number.Value);
 				i += 2;
 			}
 		}
 
+		sb.Append(Encoding.UTF8.GetString(bytes.ToArray()));
 		return sb.ToString();
 	}
 
@@ -48,7 +55,12 @@ public static class StringExtensions
 			else if (plainset.IndexOf(source[i]) != -1)
 				sb.Append(source[i]);
 			else
-				sb.AppendFormat($"%{(byte)source[i]:X2}");
+			{
+				var length = char.IsSurrogatePair(source, i) ? 2 : 1;
+				foreach (var b in Encoding.UTF8.GetBytes(source.Substring(i, length)))
+					sb.AppendFormat($"%{b:X2}");
+				i += length - 1;
+			}
 		}
 		return sb.ToString();
 	}
@@ -267,28 +279,37 @@ public static class StringExtensions
 		}
 		var p = 0;
 		var s = 0;
-		while (s < source.Length && p < pattern.Length)
+		// The last star and the source position it was tried at, to back up to when the rest doesn't match
+		var star = -1;
+		var mark = 0;
+		while (s < source.Length)
 		{
-			switch (pattern[p])
+			switch (p < pattern.Length ? pattern[p] : '\0')
 			{
 				case '*':
-					if (p + 1 < pattern.Length && source[s] == pattern[p + 1])
-						p += 2;
-					else if (s == source.Length - 1)
-						p++;
-					break;
+					star = p++;
+					mark = s;
+					continue;
 				case '?':
 					p++;
 					break;
 				default:
-					if (source[s] != pattern[p])
-						return false;
+					if (p == pattern.Length || source[s] != pattern[p])
+					{
+						if (star == -1)
+							return false;
+						p = star + 1;
+						s = ++mark;
+						continue;
+					}
 					p++;
 					break;
 			}
 			s++;
 		}
-		return s == source.Length && p == pattern.Length;
+		while (p < pattern.Length && pattern[p] == '*')
+			p++;
+		return p == pattern.Length;
 	}
 
 	/// <summary>
@@ -471,6 +492,8 @@ public static class StringExtensions
 		if (source == null) return null;
 
 		if (source.Length <= length) return source;
+
+		if (length < trim.Length) return source.Substring(0, length);
 
 		return source.Substring(0, length - trim.Length) + trim;
 	}

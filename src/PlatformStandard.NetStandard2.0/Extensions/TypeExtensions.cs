@@ -19,7 +19,7 @@ public static class TypeExtensions
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>) && IsSimpleType(type.GetGenericArguments()[0]))
 			return true;
 
-		if (Convert.GetTypeCode(type) != TypeCode.Object)
+		if (Type.GetTypeCode(type) != TypeCode.Object)
 			return true;
 
 		return false;

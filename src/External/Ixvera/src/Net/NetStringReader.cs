@@ -560,8 +560,9 @@ namespace Platform.Net
 				if (month != 0 && Read(1) == " ")
 				{
 					int year = Read(2).ToInt32(10, -1).Value + 1900;
+					if (1900 <= year && year < 1950) year += 100;
 
-					if (year >= 1900 && Read(1) == " ")
+					if (year >= 1900 && day <= DateTime.DaysInMonth(year, month) && Read(1) == " ")
 					{
 						return new DateTime(year, month, day, 0, 0, 0, DateTimeKind.Utc);
 					}
@@ -591,7 +592,7 @@ namespace Platform.Net
 				{
 					int year = Read(4).ToInt32(10, -1).Value;
 
-					if (year != -1 && Read(1) == " ")
+					if (year > 0 && day <= DateTime.DaysInMonth(year, month) && Read(1) == " ")
 					{
 						return new DateTime(year, month, day, 0, 0, 0, DateTimeKind.Utc);
 					}
@@ -620,8 +621,9 @@ namespace Platform.Net
 				if (month != 0 && Read(1) == "-")
 				{
 					int year = Read(2).ToInt32(10, -1).Value + 1900;
+					if (1900 <= year && year < 1950) year += 100;
 
-					if (year >= 1900 && Read(1) == " ")
+					if (year >= 1900 && day <= DateTime.DaysInMonth(year, month) && Read(1) == " ")
 					{
 						return new DateTime(year, month, day, 0, 0, 0, DateTimeKind.Utc);
 					}
@@ -869,7 +871,7 @@ namespace Platform.Net
 				{
 					int day = Read(2).Trim().ToInt32(10, -1).Value;
 
-					if (day != -1 && Read(1) == " ")
+					if (day > 0 && Read(1) == " ")
 					{
 						var time = ReadTime();
 
@@ -877,7 +879,7 @@ namespace Platform.Net
 						{
 							int year = Read(4).ToInt32(10, -1).Value;
 
-							if (year != -1)
+							if (year > 0 && day <= DateTime.DaysInMonth(year, month))
 							{
 								return (new DateTime(year, month, day, 0, 0, 0, DateTimeKind.Utc) + time.Value).ToLocalTime();
 							}
@@ -911,7 +913,7 @@ namespace Platform.Net
 			for (int i = 0; i < 4; i++)
 			{
 				int? v = ReadWhile(DIGITS).ToInt32(10);
-				if (v == null || (i < 3 && ReadPattern(".") == -1)) { _Index = pos; return null; }
+				if (v == null || v > 255 || (i < 3 && ReadPattern(".") == -1)) { _Index = pos; return null; }
 				numbers[i] = v.Value;
 			}
 

@@ -39,12 +39,12 @@ namespace Platform.Net
 				_Target.Append(value);
 				return;
             }
-		    _Target.AppendFormat("\"{0}\"",value);
+		    _Target.AppendFormat("\"{0}\"",value.Replace("\\","\\\\").Replace("\"","\\\""));
         }
 		//--------------------------------------------------------------------------
 		public string WriteDateTimeHttp(DateTime value)
 		{
-			return value.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss 'GMT'",CultureInfo.InvariantCulture);
+			return value.ToUniversalTime().ToString("ddd, dd MMM yyyy HH:mm:ss 'GMT'",CultureInfo.InvariantCulture);
 		}
 		//--------------------------------------------------------------------------
 		public string WriteDateTimeRfc822(DateTime value)
