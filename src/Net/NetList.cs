@@ -397,28 +397,28 @@ namespace Platform.Net
 					return null;
 
 				if (parameter.Value == null)
-					return "\0";
+					return NoValue;
 
 				return parameter.Value;
 			}
 			set
 			{
 				Decode();
-				var of = this.FirstOrDefault(n => n.Name.IsEqualTo(name, true));
+				var parameter = this.FirstOrDefault(n => n.Name.IsEqualTo(name, true));
 
 				if (value == null)
 				{
-					if (of != null)
-						Remove(of);
+					if (parameter != null)
+						Remove(parameter);
 					return;
 				}
 
-				if (value == "\0")
+				if (value == NoValue)
 					value = null;
 
-				if (of != null)
+				if (parameter != null)
 				{
-					of.Value = value;
+					parameter.Value = value;
 					return;
 				}
 
@@ -491,9 +491,9 @@ namespace Platform.Net
 		public void Remove(string name)
 		{
 			name = name?.ToLower();
-			T self = null;
-			while ((self = this.FirstOrDefault(s => s.Name.ToLower() == name)) != null)
-				Remove(self);
+			T parameter = null;
+			while ((parameter = this.FirstOrDefault(s => s.Name.ToLower() == name)) != null)
+				Remove(parameter);
 		}
 
 		public void SetFlag(string name, bool value)

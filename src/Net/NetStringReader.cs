@@ -641,7 +641,7 @@ namespace Platform.Net
 
 		public TimeSpan? ReadZone()
 		{
-			int n = _Index;
+			int pos = _Index;
 
 			var named = TimeZones.Where(z => StartsWith(z.Name) == 0).OrderByDescending(z => z.Name.Length).FirstOrDefault();
 
@@ -661,21 +661,21 @@ namespace Platform.Net
 				case "-":
 				case "+":
 					{
-						int k = Read(2).ToInt32(10, -1).Value;
+						int hours = Read(2).ToInt32(10, -1).Value;
 
-						if (k != -1)
+						if (hours != -1)
 						{
-							int t = Read(2).ToInt32(10, -1).Value;
+							int minutes = Read(2).ToInt32(10, -1).Value;
 
-							if (t != -1)
+							if (minutes != -1)
 							{
 								if (sign == "-")
 								{
-									return new TimeSpan(-k, -t, 0);
+									return new TimeSpan(-hours, -minutes, 0);
 								}
 								else
 								{
-									return new TimeSpan(k, t, 0);
+									return new TimeSpan(hours, minutes, 0);
 								}
 							}
 						}
@@ -683,7 +683,7 @@ namespace Platform.Net
 					break;
 			}
 
-			_Index = n;
+			_Index = pos;
 			return null;
 		}
 
