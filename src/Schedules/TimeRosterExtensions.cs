@@ -22,8 +22,8 @@ namespace Platform.Schedules
         public static bool IsActiveAt(this ITimeWeekRoster roster, DateTimeOffset? date = null)
         {
             var now = date ?? DateTimeOffset.Now;
-            var monday = now - now.TimeOfDay - TimeSpan.FromMinutes((int)now.DayOfWeek * MinutesPerDay);
-            var minutes = now - monday;
+            var weekstart = now - now.TimeOfDay - TimeSpan.FromMinutes((int)now.DayOfWeek * MinutesPerDay);
+            var minutes = now - weekstart;
             if (roster.StartDate.HasValue)
                 if (roster.StartDate.Value > now)
                     return false;
@@ -41,8 +41,8 @@ namespace Platform.Schedules
 
         static bool IsActiveWithinWeekSchedule(this ITimeWeekRoster roster, DateTimeOffset date)
         {
-            var monday = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
-            var minutes = date - monday;
+            var weekstart = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
+            var minutes = date - weekstart;
             if (roster.StartMinute.HasValue)
                 if (roster.StartMinute.Value > minutes)
                     return false;
@@ -79,7 +79,7 @@ namespace Platform.Schedules
             if (state.Value)
             {
                 TimeSpan? duration = null;
-                if (!(roster.StartDate != null) || now >= roster.StartDate)
+                if (roster.StartDate == null || now >= roster.StartDate)
                     // without pending start threshold
                     duration = roster.GetDurationUptoNextStartMinute(now);
                 else if (roster.IsActiveWithinWeekSchedule(roster.StartDate.Value))
@@ -98,7 +98,7 @@ namespace Platform.Schedules
                 return null;
             }
             TimeSpan? duration2 = null;
-            if (!(roster.StartDate != null) || now >= roster.StartDate)
+            if (roster.StartDate == null || now >= roster.StartDate)
                 // without pending start threshold
                 duration2 = roster.GetDurationUptoNextUntilMinute(now);
             else
@@ -143,7 +143,7 @@ namespace Platform.Schedules
             if (state.Value)
             {
                 TimeSpan? duration = null;
-                if (!(roster.UntilDate != null) || now < roster.UntilDate)
+                if (roster.UntilDate == null || now < roster.UntilDate)
                     // without passed until threshold
                     duration = roster.GetDurationSinceLastStartMinute(now);
                 else
@@ -161,7 +161,7 @@ namespace Platform.Schedules
                 return null;
             }
             TimeSpan? duration2 = null;
-            if (!(roster.UntilDate != null) || now < roster.UntilDate)
+            if (roster.UntilDate == null || now < roster.UntilDate)
                 // without passed until threshold
                 duration2 = roster.GetDurationSinceLastUntilMinute(now);
             else if (roster.IsActiveWithinWeekSchedule(roster.UntilDate.Value))
@@ -182,42 +182,42 @@ namespace Platform.Schedules
 
         static TimeSpan? GetDurationUptoNextStartMinute(this ITimeWeekRoster roster, DateTimeOffset date)
         {
-            var monday = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
+            var start = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
             if (roster.StartMinute.HasValue)
-                monday += roster.StartMinute.Value;
-            if (date >= monday)
-                monday += TimeSpan.FromMinutes(MinutesPerWeek);
-            return monday - date;
+                start += roster.StartMinute.Value;
+            if (date >= start)
+                start += TimeSpan.FromMinutes(MinutesPerWeek);
+            return start - date;
         }
 
         static TimeSpan? GetDurationUptoNextUntilMinute(this ITimeWeekRoster roster, DateTimeOffset date)
         {
-            var monday = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
+            var until = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
             if (roster.UntilMinute.HasValue)
-                monday += roster.UntilMinute.Value;
-            if (date >= monday)
-                monday += TimeSpan.FromMinutes(MinutesPerWeek);
-            return monday - date;
+                until += roster.UntilMinute.Value;
+            if (date >= until)
+                until += TimeSpan.FromMinutes(MinutesPerWeek);
+            return until - date;
         }
 
         static TimeSpan? GetDurationSinceLastStartMinute(this ITimeWeekRoster roster, DateTimeOffset date)
         {
-            var monday = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
+            var start = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
             if (roster.StartMinute.HasValue)
-                monday += roster.StartMinute.Value;
-            if (date < monday)
-                monday -= TimeSpan.FromMinutes(MinutesPerWeek);
-            return date - monday;
+                start += roster.StartMinute.Value;
+            if (date < start)
+                start -= TimeSpan.FromMinutes(MinutesPerWeek);
+            return date - start;
         }
 
         static TimeSpan? GetDurationSinceLastUntilMinute(this ITimeWeekRoster roster, DateTimeOffset date)
         {
-            var monday = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
+            var until = date - date.TimeOfDay - TimeSpan.FromMinutes((int)date.DayOfWeek * MinutesPerDay);
             if (roster.UntilMinute.HasValue)
-                monday += roster.UntilMinute.Value;
-            if (date < monday)
-                monday -= TimeSpan.FromMinutes(MinutesPerWeek);
-            return date - monday;
+                until += roster.UntilMinute.Value;
+            if (date < until)
+                until -= TimeSpan.FromMinutes(MinutesPerWeek);
+            return date - until;
         }
 
         public static IEnumerable<TimeSpan?> GetDurationsUntilNextChange(this IEnumerable<ITimeWeekRoster> periods, DateTimeOffset? date = null, bool? state = null)
@@ -363,13 +363,13 @@ namespace Platform.Schedules
                 if (roster.StartDate >= until) continue;
                 if (roster.UntilDate < start) continue;
                 var startminute = roster.StartMinute ?? TimeSpan.Zero;
-                var untilminute = roster.UntilMinute ?? TimeSpan.FromDays(7);
+                var untilminute = roster.UntilMinute ?? TimeSpan.FromMinutes(MinutesPerWeek);
                 for (var offset = weekstart; offset < weekuntil; offset += TimeSpan.FromMinutes(TimeRosterExtensions.MinutesPerWeek))
                 {
                     var period = new TimePeriod
                     {
-                        StartDate = Max((DateTimeOffset)(offset + startminute), roster.StartDate, start).Value,
-                        UntilDate = Min((DateTimeOffset)(offset + untilminute), roster.UntilDate, until).Value,
+                        StartDate = Max(offset + startminute, roster.StartDate, start).Value,
+                        UntilDate = Min(offset + untilminute, roster.UntilDate, until).Value,
                     };
                     if (period.StartDate < period.UntilDate)
                         yield return period;
