@@ -26,8 +26,7 @@ public static class RxExtensions
 
 			// cancell all of the remaining tasks
 			cancelation.Cancel();
-			var ts = remainingTasks.ToArray();
-			await Task.WhenAll( ts );
+			await Task.WhenAll( remainingTasks );
 		}
 		catch (TaskCanceledException)
 		{

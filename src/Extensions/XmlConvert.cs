@@ -128,7 +128,7 @@ public static class XmlConvert
 
 		while (!cancellationToken.IsCancellationRequested)
 		{
-			var model = (TModel) reader.ReadObject<TModel>(cancellationToken);
+			var model = reader.ReadObject<TModel>(cancellationToken);
 			if(model == null)
 				yield break;
 			yield return model;
